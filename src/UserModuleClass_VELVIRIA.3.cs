@@ -110,7 +110,7 @@ namespace UserModule_VELVIRIA
         OKSIG  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 10, this );
         
         CrestronString ANSWERSIGNAL;
-        ANSWERSIGNAL  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 3, this );
+        ANSWERSIGNAL  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 4, this );
         
         CrestronString VALUE;
         VALUE  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 255, this );
