@@ -23,7 +23,7 @@ sealed class Host
     };
 
     public readonly UserModuleClass_VELVIRIA Module = new("VELVIRIA", "1", CrestronStringEncoding.eEncodingASCII);
-    public readonly List<string> Traces = new();
+    readonly List<string> traces = new();
     readonly List<(object Output, string Value, TimeSpan At)> changes = new();
     readonly Stopwatch clock = Stopwatch.StartNew();
     int framesTaken;
@@ -31,7 +31,7 @@ sealed class Host
     public Host()
     {
         Module.OutputChanged += (output, value) => { lock (changes) changes.Add((output, value, clock.Elapsed)); };
-        Module.Traced += line => { lock (Traces) Traces.Add(line); };
+        Module.Traced += line => { lock (traces) traces.Add(line); };
         Module.LogosSplusInitialize();
         Module.FunctionMain(null);
     }
@@ -75,6 +75,11 @@ sealed class Host
         Set("NEW_BATH_TEMP$", temp);
         Set("NEW_BATH_DEPTH$", depth);
         for (int i = 0; i < volumes.Length; i++) Set($"NEW_BATH_DISP$[{i + 1}]", volumes[i]);
+    }
+
+    public List<string> Traces()
+    {
+        lock (traces) return traces.ToList();
     }
 
     public List<(string Value, TimeSpan At)> Changes(string output)

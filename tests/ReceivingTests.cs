@@ -155,7 +155,7 @@ public class ReceivingTests
         Assert.Equal(new[] { "1", "0", "1", "0" }, pulses.Select(c => c.Value));
         Assert.InRange((pulses[1].At - pulses[0].At).TotalSeconds, 0.45, 1.2);
         Assert.InRange((pulses[2].At - pulses[0].At).TotalSeconds, 1.95, 3);
-        Assert.Contains("Try reconnect", host.Traces);
+        Assert.Contains("Try reconnect", host.Traces());
 
         host.Rx("BATHOMATIC2");
         Assert.Equal("BOM2_002?\r", host.NextFrame());
@@ -184,7 +184,7 @@ public class ReceivingTests
         host.Rx("OK_00");
 
         Assert.Equal("BOM2_002_000000000000000000000000!\r", host.NextFrame());
-        Assert.Contains(host.Traces, line => line.Contains("Buffer cleared"));
+        Assert.Contains(host.Traces(), line => line.Contains("Buffer cleared"));
         host.Rx("OK_002\r");
     }
 
