@@ -40,8 +40,8 @@ public static class Functions
 
     public static string Chr(int code) => ((char)code).ToString();
 
-    /// <summary>Takes the first byte off the buffer.</summary>
-    public static int GetC(BufferInput buffer) => Remove(Left(buffer, 1), buffer)[0];
+    /// <summary>Takes the first byte off the buffer; 0 when the buffer is empty.</summary>
+    public static int GetC(BufferInput buffer) => Remove(Left(buffer, 1), buffer) is [var first, ..] ? first : 0;
 
     public static void ClearBuffer(BufferInput buffer) => buffer.UpdateValue("");
 

@@ -186,6 +186,7 @@ public class ReceivingTests
         Assert.Equal("BOM2_002_000000000000000000000000!\r", host.NextFrame());
         Assert.Contains(host.Traces(), line => line.Contains("Buffer cleared"));
         host.Rx("OK_002\r");
+        Assert.Equal("BOM2_300!\r", host.NextFrame());
     }
 
     [Fact]
