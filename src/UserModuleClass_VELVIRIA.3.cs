@@ -615,8 +615,8 @@ namespace UserModule_VELVIRIA
                 }
             
             __context__.SourceCodeLine = 355;
-            // While the bath is emptied for a preset, the queue stays held until the device
-            // reports state 6, which is shown as "Empty".
+            // Once the 302 frame for a preset has gone out, the queue stays held until the device
+            // reports state 6, which is shown as "Empty". Frames queued before it still go.
             if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( ( Functions.TestForTrue  ( ( EMPTYINGFORPRESET)  ) && Functions.TestForTrue  ( ( Functions.BoolToInt (BATHOMATIC_STATUS == 6) )) ) ))  ) ) 
                 { 
                 __context__.SourceCodeLine = 357;
@@ -624,7 +624,7 @@ namespace UserModule_VELVIRIA
                 } 
             
             __context__.SourceCodeLine = 359;
-            if ( Functions.TestForTrue  ( ( Functions.Not( EMPTYINGFORPRESET ))  ) ) 
+            if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( ( Functions.TestForTrue  ( ( Functions.Not( EMPTYINGFORPRESET ))  ) || Functions.TestForTrue  ( ( Functions.BoolToInt (SENDCOMMAND != "BOM2_302!\r") )) ) ))  ) ) 
                 { 
                 __context__.SourceCodeLine = 361;
                 SENDOK = (ushort) ( 1 ) ; 
@@ -682,7 +682,7 @@ namespace UserModule_VELVIRIA
         else 
             {
             __context__.SourceCodeLine = 394;
-            // Command 305 first queues a 302 frame and holds sending until the bath reports empty.
+            // Command 305 first queues a 302 frame and holds sending after it until the bath reports empty.
             // When the bath is already empty (state 6), the hold is skipped.
             if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( ( Functions.TestForTrue  ( ( Functions.BoolToInt (FRAME_COMMAND__DOLLAR__ == "305") )) && Functions.TestForTrue  ( ( Functions.BoolToInt (BATHOMATIC_STATUS != 6) )) ))  ) ) ) 
                 { 

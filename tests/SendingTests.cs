@@ -108,6 +108,20 @@ public class SendingTests
     }
 
     [Fact]
+    public void Run_preset_asked_for_during_a_drain_holds_the_queue_only_once_its_302_frame_is_out()
+    {
+        var host = new Host();
+        host.Set("CONNECTED$", 1);
+        host.Push("STARTUPPROCEDURE$");
+        Assert.Equal(Host.StartupFrames[0], host.NextFrame());
+        host.Send("305", "_3");
+        Host.Quiet();
+        host.Rx("OK_101\r");
+        host.ExpectAnswered(Host.StartupFrames[1..]);
+        Assert.Equal("BOM2_302!\r", host.NextFrame());
+    }
+
+    [Fact]
     public void Run_preset_on_an_empty_bath_sends_the_preset_at_once()
     {
         var host = new Host();
