@@ -28,7 +28,8 @@ namespace UserModule_VELVIRIA
             // New frames go at the end of the queue so pending frames keep their order.
             COMMANDSTRING  .UpdateValue ( COMMANDSTRING + STR  ) ; 
             __context__.SourceCodeLine = 89;
-            while ( Functions.TestForTrue  ( ( Functions.Length( COMMANDSTRING ))  ) ) 
+            // Runs while a whole frame is queued; the rest of a frame cut off by the queue's cap has no CR.
+            while ( Functions.TestForTrue  ( ( Functions.Find( "\r" , COMMANDSTRING ))  ) ) 
                 { 
                 __context__.SourceCodeLine = 91;
                 if ( Functions.TestForTrue  ( ( SENDOK)  ) ) 
@@ -56,6 +57,7 @@ namespace UserModule_VELVIRIA
                 } 
             
             __context__.SourceCodeLine = 111;
+            COMMANDSTRING  .UpdateValue ( ""  ) ; 
             PROCESSINGCOMMANDS = (ushort) ( 0 ) ; 
             
             

@@ -28,8 +28,8 @@ namespace UserModule_VELVIRIA
         ushort BATHOMATIC_STATUS = 0;
         ushort EMPTYINGFORPRESET = 0;
         /// <summary>
-        /// COMMANDSTRING is the outgoing queue, capped at 255 characters. SENDCOMMAND keeps the
-        /// last frame sent.
+        /// COMMANDSTRING is the outgoing queue, capped at 255 characters; a frame cut off by the cap
+        /// is dropped when the drain ends. SENDCOMMAND keeps the last frame sent.
         /// </summary>
         CrestronString COMMANDSTRING;
         CrestronString SENDCOMMAND;

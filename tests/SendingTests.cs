@@ -82,6 +82,25 @@ public class SendingTests
     }
 
     [Fact]
+    public void A_frame_cut_off_by_the_full_queue_is_dropped_and_later_frames_still_go()
+    {
+        var host = new Host();
+        host.Send("300", "");
+        // With no reply the queue fills up; the fifth fill's frames pass its 255 characters.
+        for (int i = 0; i < 4; i++)
+        {
+            Host.Quiet();
+            host.Push("SEND_COMMAND$");
+        }
+        Host.Quiet();
+        for (int i = 0; i < 4; i++)
+            host.ExpectAnswered("BOM2_001_00000000!\r", "BOM2_002_000000000000000000000000!\r", "BOM2_300!\r");
+
+        host.Send("002", "", query: true);
+        Assert.Equal("BOM2_002?\r", host.NextFrame());
+    }
+
+    [Fact]
     public void Fill_bath_sends_temperature_and_depth_then_volumes_then_300()
     {
         var host = new Host();
