@@ -652,21 +652,21 @@ namespace UserModule_VELVIRIA
         CrestronString CMD;
         CMD  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 255, this );
         
-        CrestronString OKPREAMBLE;
-        OKPREAMBLE  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 1, this );
+        CrestronString FRAMEEND;
+        FRAMEEND  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 1, this );
         
         
         __context__.SourceCodeLine = 378;
         if ( Functions.TestForTrue  ( ( Functions.BoolToInt ( TYPE == 1 ))  ) ) 
             { 
             __context__.SourceCodeLine = 380;
-            OKPREAMBLE  .UpdateValue ( "?"  ) ; 
+            FRAMEEND  .UpdateValue ( "?"  ) ; 
             } 
         
         else 
             { 
             __context__.SourceCodeLine = 384;
-            OKPREAMBLE  .UpdateValue ( "!"  ) ; 
+            FRAMEEND  .UpdateValue ( "!"  ) ; 
             } 
         
         __context__.SourceCodeLine = 387;
@@ -702,14 +702,14 @@ namespace UserModule_VELVIRIA
         if ( Functions.TestForTrue  ( ( Functions.BoolToInt (FRAME_COMMAND__DOLLAR__ == "800_34563") ))  ) 
             { 
             __context__.SourceCodeLine = 403;
-            MakeString ( CMD , "BOM2_{0}{1}\rBOM2_101{2}\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001{3:d2}{4:d3}{5:d3}{6:d3}{7:d3}{8:d3}{9:d3}{10:d3}{11:d3}{12:d3}{13}\r" , FRAME_COMMAND__DOLLAR__ , OKPREAMBLE , FRAME_PARAMETER__DOLLAR__ , (short)NEW_BATH_TEMP__DOLLAR__.UshortValue , (short)NEW_BATH_DEPTH__DOLLAR__.UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 1 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 2 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 3 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 4 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 5 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 6 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 7 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 8 ] .UshortValue , OKPREAMBLE ) ; 
+            MakeString ( CMD , "BOM2_{0}{1}\rBOM2_101{2}\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001\u0001{3:d2}{4:d3}{5:d3}{6:d3}{7:d3}{8:d3}{9:d3}{10:d3}{11:d3}{12:d3}{13}\r" , FRAME_COMMAND__DOLLAR__ , FRAMEEND , FRAME_PARAMETER__DOLLAR__ , (short)NEW_BATH_TEMP__DOLLAR__.UshortValue , (short)NEW_BATH_DEPTH__DOLLAR__.UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 1 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 2 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 3 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 4 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 5 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 6 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 7 ] .UshortValue , (short)NEW_BATH_DISP__DOLLAR__[ 8 ] .UshortValue , FRAMEEND ) ; 
             } 
         
         else 
             {
             __context__.SourceCodeLine = 408;
             // The general frame is "BOM2_" followed by the command, the parameter and "?" or "!".
-            MakeString ( CMD , "BOM2_{0}{1}{2}\r" , FRAME_COMMAND__DOLLAR__ , FRAME_PARAMETER__DOLLAR__ , OKPREAMBLE ) ; 
+            MakeString ( CMD , "BOM2_{0}{1}{2}\r" , FRAME_COMMAND__DOLLAR__ , FRAME_PARAMETER__DOLLAR__ , FRAMEEND ) ; 
             } 
         
         __context__.SourceCodeLine = 411;
@@ -735,8 +735,8 @@ namespace UserModule_VELVIRIA
     /// </summary>
     private void STARTUP (  SplusExecutionContext __context__ )
         { 
-        CrestronString SC;
-        SC  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 255, this );
+        CrestronString STARTUPFRAMES;
+        STARTUPFRAMES  = new CrestronString( Crestron.Logos.SplusObjects.CrestronStringEncoding.eEncodingASCII, 255, this );
         
         
         __context__.SourceCodeLine = 426;
@@ -744,9 +744,9 @@ namespace UserModule_VELVIRIA
         __context__.SourceCodeLine = 427;
         COMMANDSTRING  .UpdateValue ( ""  ) ; 
         __context__.SourceCodeLine = 428;
-        SC  .UpdateValue ( "BOM2_101_2?\rBOM2_101_3?\rBOM2_101_4?\rBOM2_101_5?\rBOM2_101_6?\rBOM2_101_7?\rBOM2_101_8?\rBOM2_101_9?\rBOM2_101_1?\rBOM2_801_1!\rBOM2_001?\rBOM2_003?\r"  ) ; 
+        STARTUPFRAMES  .UpdateValue ( "BOM2_101_2?\rBOM2_101_3?\rBOM2_101_4?\rBOM2_101_5?\rBOM2_101_6?\rBOM2_101_7?\rBOM2_101_8?\rBOM2_101_9?\rBOM2_101_1?\rBOM2_801_1!\rBOM2_001?\rBOM2_003?\r"  ) ; 
         __context__.SourceCodeLine = 429;
-        PROCESSCOMMAND (  __context__ , SC) ; 
+        PROCESSCOMMAND (  __context__ , STARTUPFRAMES) ; 
         
         
         }
