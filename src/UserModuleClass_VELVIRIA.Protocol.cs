@@ -418,7 +418,7 @@ namespace UserModule_VELVIRIA
                                 // The device reports the plug as 1 or 2, and subtracting 1 maps
                                 // this to 0 or 1. A field of 0 goes through a ushort cast before
                                 // reaching the digital output.
-                                PLUG_CLOSED__DOLLAR__  .Value = (ushort) ( (ushort) ( ( Functions.Atoi( TEMPVALUE ) - 1 ) ) ) ; 
+                                PLUG_CLOSED__DOLLAR__  .Value = (ushort) ( ( Functions.Atoi( TEMPVALUE ) - 1 ) ) ; 
                                 __context__.SourceCodeLine = 252;
                                 TEMPVALUE  .UpdateValue ( Functions.Remove ( Functions.Left( VALUE, (int)( 1 ) ) ,  VALUE )  ) ; 
                                 __context__.SourceCodeLine = 253;
@@ -511,7 +511,7 @@ namespace UserModule_VELVIRIA
                                         // 28-character name padded with NUL, then temp 2, depth 3
                                         // and eight dispenser volumes of 3 digits each.
                                         // PRESET_NAME has slots 1 to 9.
-                                        PRESETNR = (ushort) ( (ushort) ( Functions.Atoi( Functions.Remove ( Functions.Left( VALUE, (int)( 1 ) ) ,  VALUE ) ) ) ) ; 
+                                        PRESETNR = (ushort) ( Functions.Atoi( Functions.Remove ( Functions.Left( VALUE, (int)( 1 ) ) ,  VALUE ) ) ) ; 
                                         __context__.SourceCodeLine = 303;
                                         TEMPVALUE  .UpdateValue ( Functions.Remove ( Functions.Left( VALUE, (int)( 28 ) ) ,  VALUE )  ) ; 
                                         __context__.SourceCodeLine = 305;
