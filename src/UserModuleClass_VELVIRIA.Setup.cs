@@ -11,7 +11,7 @@ namespace UserModule_VELVIRIA
     public partial class UserModuleClass_VELVIRIA : SplusObject
     {
         /// <summary>
-        /// Flags shared by the event handlers and the wait callbacks. Each one holds 0 or 1.
+        /// State shared by the event handlers and the wait callbacks. Each flag among it holds 0 or 1.
         /// </summary>
         ushort RECONNECT = 0;
         ushort RXOK = 0;
